@@ -1,0 +1,9 @@
+namespace MinoTia.DocumentManagement.OpenOffice
+{
+  /// <summary>
+  /// Holds no members.
+  /// </summary>
+  class OoFormDesigner
+  {
+  }
+}

@@ -1,0 +1,4 @@
+namespace MinoTia.DocumentManagement.OpenOffice
+{
+    internal delegate void WriterClosedEventHandler(object sender, WriterClosedEventArgs e);
+}
