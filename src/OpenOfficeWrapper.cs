@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Threading;
+using MinoTia.Plugins;
 
 using unoidl.com.sun.star.uno;
 using unoidl.com.sun.star.lang;
