@@ -105,21 +105,17 @@ namespace MinoTia.DocumentManagement.OpenOffice
 
 
     /// <summary>
-    /// Returns completed years as a string, or "" when there is no date of birth. The elapsed span
-    /// is turned into a DateTime counted from year 1, so its Year minus 1 gives whole years; for
-    /// example, a span of 40 years and 3 months lands in year 41 and yields "40". Because leap days
-    /// are counted as plain days, the result can be off by one near a birthday.
+    /// Returns completed years as a string, or "" when there is no date of birth: the difference in
+    /// years, less one when this year's birthday is still to come.
     /// </summary>
     private string GetAge(DateTime? dob)
     {
       if (!dob.HasValue)
         return "";
       int age;
-      TimeSpan ts = DateTime.Today.Subtract(dob.Value);
-      // A date of birth after today gives a negative span, and constructing a DateTime from
-      // negative ticks throws.
-      DateTime yearsOld = new DateTime(ts.Ticks);
-      age = yearsOld.Year - 1;
+      age = DateTime.Today.Year - dob.Value.Year;
+      if (dob.Value > DateTime.Today.AddYears(-age))
+        age--;
       return age.ToString("#0");
     }
 

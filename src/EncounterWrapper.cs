@@ -94,7 +94,7 @@ namespace MinoTia.DocumentManagement.OpenOffice
     }
     /// <summary>
     /// Returns the first attender whose status code is "ACTIVE", compared without regard to case,
-    /// or null if there is none. A status code whose code is null throws on ToUpper.
+    /// or null if there is none.
     /// </summary>
     private Attender GetActiveAttender()
     {
@@ -105,7 +105,7 @@ namespace MinoTia.DocumentManagement.OpenOffice
 
       foreach (Attender attender in _encounter.attender)
       {
-        if (attender.statusCode != null && attender.statusCode.code.ToUpper() == "ACTIVE")
+        if (attender.statusCode != null && string.Equals(attender.statusCode.code, "ACTIVE", StringComparison.OrdinalIgnoreCase))
         {
           activeAttender = attender;
           break;

@@ -183,8 +183,6 @@ namespace MinoTia.DocumentManagement.OpenOffice
       _wrapper.Save(_wrapper.FileName, false);
       _wrapper.Close();
       _wrapper.Open(false);
-      // Subscribed on each call, so repeated New or Open calls on one instance attach the handler
-      // again and fire it once per subscription.
       _wrapper.WriterClosed += new WriterClosedEventHandler(_wrapper_WriterClosed);
     }
 
@@ -262,12 +260,14 @@ namespace MinoTia.DocumentManagement.OpenOffice
     #endregion
 
     /// <summary>
-    /// When the writer closes, the saved bytes are compared with the stored data. The data is
+    /// When the writer closes, the handler is removed, as each New, Open and print preview
+    /// subscribes it anew. The saved bytes are compared with the stored data. The data is
     /// replaced and marked changed only if they differ; a viewer with no document first gets a new
     /// empty file.
     /// </summary>
     private void _wrapper_WriterClosed(object sender, WriterClosedEventArgs e)
     {
+      _wrapper.WriterClosed -= new WriterClosedEventHandler(_wrapper_WriterClosed);
       bool documentChanged = false;
 
       if (_document == null)

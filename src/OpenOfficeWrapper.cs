@@ -107,7 +107,10 @@ namespace MinoTia.DocumentManagement.OpenOffice
             while (fieldsEnum.hasMoreElements())
             {
                 uno.Any fieldAny = fieldsEnum.nextElement();
-                XDependentTextField xDependentTextField = (XDependentTextField)fieldAny.Value;
+                // Only fields with a master are merge fields; others, such as a page number, are skipped.
+                XDependentTextField xDependentTextField = fieldAny.Value as XDependentTextField;
+                if (xDependentTextField == null)
+                    continue;
                 XPropertySet xmasterpropertyset = xDependentTextField.getTextFieldMaster();
                 string fieldName = (string)xmasterpropertyset.getPropertyValue("Name").Value; 
                 XPropertySet xpropertyset = (XPropertySet)xDependentTextField;

@@ -122,11 +122,18 @@ public class ViewerTests
     Assert.Equal("Dear Anna, Cardiology on " + string.Format("{0:d}", date) + ". ${Reference number of patient}", letter);
   }
 
-  [Fact]
-  public void NewWithoutEncounterFillsThePatientAndAgeInWholeYears()
+  /// <summary>
+  /// A day before the 100th birthday, the span holds one leap day more than the calendar's first
+  /// 100 years; a date of birth after today still gives a letter.
+  /// </summary>
+  [Theory]
+  [InlineData(-40, -183, "40")]
+  [InlineData(-100, 1, "99")]
+  [InlineData(0, 1, "-1")]
+  public void NewWithoutEncounterFillsThePatientAndAgeInWholeYears(int years, int days, string age)
   {
-    DMContext context = Context(Person(DateTime.Today.AddYears(-40).AddMonths(-6)));
-    Assert.Equal("Anna, 40", NewLetter(context, "${Name of patient}, ${Age of patient}"));
+    DMContext context = Context(Person(DateTime.Today.AddYears(years).AddDays(days)));
+    Assert.Equal("Anna, " + age, NewLetter(context, "${Name of patient}, ${Age of patient}"));
   }
 
   [Fact]
