@@ -143,7 +143,8 @@ namespace MinoTia.DocumentManagement.OpenOffice
     }
     /// <summary>
     /// Uses Add, not the indexer; calling this twice would give each key two values joined by
-    /// commas.
+    /// commas. The facility's postal code shares its key with the department's, so it is set by the
+    /// indexer and stays one empty value.
     /// </summary>
     private void InitializeSchema()
     {
@@ -183,7 +184,7 @@ namespace MinoTia.DocumentManagement.OpenOffice
       _data.Add(Resources.DepartmentRegistrationNo, "");
       _data.Add(Resources.HealthcareFacilityAddress1, "");
       _data.Add(Resources.HealthcareFacilityAddress2, "");
-      _data.Add(Resources.HealthcareFacilityPostalCode, "");
+      _data[Resources.HealthcareFacilityPostalCode] = "";
       _data.Add(Resources.HealthcareFacilityCity, "");
       _data.Add(Resources.HealthcareFacilityCounty, "");
       _data.Add(Resources.HealthcareFacilityName, "");

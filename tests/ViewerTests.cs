@@ -137,9 +137,11 @@ public class ViewerTests
   }
 
   [Fact]
-  public void NewLeavesMissingDatesAndNoteEmpty()
+  public void NewLeavesMissingDatesNoteAndPostalCodeEmpty()
   {
-    Assert.Equal("[|||]", NewLetter(Context(Person()), "[${Age of patient}|${Date of admission}|${Discharge date}|${Manager tool observation note No}]"));
+    DMContext context = Context(Person());
+    context.HealthcareFacility = null;
+    Assert.Equal("[||||]", NewLetter(context, "[${Age of patient}|${Date of admission}|${Discharge date}|${Manager tool observation note No}|${Physical postal code}]"));
   }
 
   [Fact]
