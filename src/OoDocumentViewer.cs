@@ -123,16 +123,11 @@ namespace MinoTia.DocumentManagement.OpenOffice
       // supplies only its date.
       if (_context.Encounter != null)
       {
-        EncounterWrapper wrapper = new EncounterWrapper(_context.Encounter);
-        data.SetEncounter(wrapper);
+        data.SetEncounter(new EncounterWrapper(_context.Encounter));
 
-        PatientWrapper patient = new PatientWrapper(_context.RecordTarget);
+        data.SetPatient(new PatientWrapper(_context.RecordTarget));
 
-        data.SetPatient(patient);
-
-        DoctorWrapper doctor = new DoctorWrapper(_context.Attender);
-
-        data.SetAttender(doctor);
+        data.SetAttender(new DoctorWrapper(_context.Attender));
 
         if (_context.HealthcareFacility != null)
           data.SetDepartment(new CompanyWrapper(_context.HealthcareFacility));
@@ -151,9 +146,7 @@ namespace MinoTia.DocumentManagement.OpenOffice
           case "HL7-RIM-V3-Person":
             data.SetPatient(new PatientWrapper(_context.RecordTarget));
 
-            DoctorWrapper doctor = new DoctorWrapper(_context.Attender);
-
-            data.SetAttender(doctor);
+            data.SetAttender(new DoctorWrapper(_context.Attender));
 
             if (_context.HealthcareFacility != null)
               data.SetDepartment(new CompanyWrapper(_context.HealthcareFacility));
