@@ -76,9 +76,7 @@ namespace MinoTia.DocumentManagement.OpenOffice
         public void ShowPrintPreview()
         {
             XComponentLoader loader = CreateLoader();
-            PropertyValue[] loadProps = new PropertyValue[0];
-
-            loadProps = new PropertyValue[1];
+            PropertyValue[] loadProps = new PropertyValue[1];
             loadProps[0] = new PropertyValue();
             loadProps[0].Name = "ReadOnly";
             loadProps[0].Value = new uno.Any(true);
@@ -92,11 +90,11 @@ namespace MinoTia.DocumentManagement.OpenOffice
             Open(true);
             copies = copies < 1 ? 1 : copies;
             XPrintable xprintable = (XPrintable)_writer;
-            PropertyValue[] loadProps = new PropertyValue[1];
-            loadProps[0] = new PropertyValue();
-            loadProps[0].Name = "CopyCount";
-            loadProps[0].Value = new uno.Any((short)copies);
-            xprintable.print(loadProps);
+            PropertyValue[] printProps = new PropertyValue[1];
+            printProps[0] = new PropertyValue();
+            printProps[0].Name = "CopyCount";
+            printProps[0].Value = new uno.Any((short)copies);
+            xprintable.print(printProps);
         }
 
         public void UpdateFields(DocumentData data)
