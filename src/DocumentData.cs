@@ -112,8 +112,7 @@ namespace MinoTia.DocumentManagement.OpenOffice
     {
       if (!dob.HasValue)
         return "";
-      int age;
-      age = DateTime.Today.Year - dob.Value.Year;
+      int age = DateTime.Today.Year - dob.Value.Year;
       if (dob.Value > DateTime.Today.AddYears(-age))
         age--;
       return age.ToString("#0");
