@@ -123,8 +123,8 @@ public class ViewerTests
   }
 
   /// <summary>
-  /// A day before the 100th birthday, the span holds one leap day more than the calendar's first
-  /// 100 years; a date of birth after today still gives a letter.
+  /// Age counts whole calendar years: a day before the 100th birthday is 99, and a date of birth
+  /// after today still gives a letter.
   /// </summary>
   [Theory]
   [InlineData(-40, -183, "40")]
